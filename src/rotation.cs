@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class rotation : MonoBehaviour {
+    public float xRotation;
+    public float yRotation;
+    public float zRotation;
+
+    void Start() {
+        // Steps about 60 times a second, so speed is degrees per step.
+        InvokeRepeating("rotate", 0, 0.0167f);
+    }
+
+    void OnDisable() {
+        CancelInvoke();
+    }
+
+    public void clickOn() {
+        InvokeRepeating("rotate", 0, 0.0167f);
+    }
+
+    public void clickOff() {
+        CancelInvoke();
+    }
+
+    void rotate() {
+        transform.localEulerAngles += new Vector3(xRotation, yRotation, zRotation);
+    }
+}
