@@ -6,6 +6,7 @@ using Assets.Scripts;
 using Hellmade.Sound;
 using UnityEngine.UI;
 using UnityEngine.Events;
+using PaperRockScissors;
 
 public enum GameState
 {
@@ -328,6 +329,8 @@ public class GameManager : MonoBehaviour
             {
                 for (int j = 0; j < MaxRows; j++)
                 {
+                    if (Matrix[i, j] == null)
+                        continue;
                     Matrix[i, j].GameObject.transform.position = GetScreenCoordinates(Matrix[i, j].OriginalI, Matrix[i, j].OriginalJ);
 
                     Matrix[i, j].CurrentI = Matrix[i, j].OriginalI;
@@ -773,6 +776,8 @@ public class GameManager : MonoBehaviour
         {
             for (int j = 0; j < MaxRows; j++)
             {
+                if (Matrix[i, j] == null)
+                    continue;
                 Destroy(Matrix[i, j].GameObject);
             }
         }
@@ -814,8 +819,9 @@ public class GameManager : MonoBehaviour
 
 
         }
-        // Clearing stops dragging and the timer before SaveTimeAndShow reads timeSpend.
-        if (count == Matrix.Length)
+        // Clearing stops dragging and the timer before SaveTimeAndShow reads timeSpend. The slide
+        // mode's gap is a cell with no piece, so it is not counted.
+        if (count == Matrix.Length - (isMethodA ? 0 : 1))
         {
             DragOnPiece.isDraggable = false;
             isPaused = true;

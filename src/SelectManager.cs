@@ -4,6 +4,7 @@ using Lean.Localization;
 using Hellmade.Sound;
 using TMPro;
 using UnityEngine.UI;
+using PaperRockScissors;
 
 public class SelectManager : MonoBehaviour
 {
