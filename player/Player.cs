@@ -139,10 +139,11 @@ public static class Player
         Engine.Frame();
     }
 
-    /// <summary>Two touches about the screen's centre that move apart by the given pixels.</summary>
+    /// <summary>Two touches about the screen's centre that move apart (or together) by the given
+    /// pixels, ending at least 200 pixels apart.</summary>
     static void Pinch(float pixels)
     {
-        float x = Screen.width / 2f, y = Screen.height / 2f, half = (200 + pixels) / 2;
+        float x = Screen.width / 2f, y = Screen.height / 2f, half = Math.Max(200, 200 + pixels) / 2;
         Engine.SetTouches(
             new Touch { position = new Vector2(x - half, y), deltaPosition = new Vector2(-pixels / 2, 0) },
             new Touch { position = new Vector2(x + half, y), deltaPosition = new Vector2(pixels / 2, 0) });

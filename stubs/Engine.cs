@@ -232,17 +232,22 @@ namespace UnityEngine
             string scene = SceneManager.pending;
             if (scene == null) return;
             SceneManager.pending = null;
-            List<GameObject> leaving = roots.Where(r => !r.kept).ToList();
-            foreach (GameObject root in leaving) Disable(root);
-            foreach (GameObject root in leaving) Kill(root);
+            Unload(roots.Where(r => !r.kept).ToList());
             SceneManager.active = scene;
             Build(SceneManager.scenes[scene]);
+        }
+
+        /// <summary>Every leaving object is disabled while the others still stand, then all go.</summary>
+        static void Unload(List<GameObject> leaving)
+        {
+            foreach (GameObject root in leaving) Disable(root);
+            foreach (GameObject root in leaving) Kill(root);
         }
 
         /// <summary>Ends everything, kept objects too, as a quit before a new launch would.</summary>
         public static void Reset()
         {
-            foreach (GameObject root in roots.ToList()) Kill(root);
+            Unload(roots.ToList());
             destroyQueue.Clear();
             invokes.Clear();
             events.Clear();

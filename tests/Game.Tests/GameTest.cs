@@ -24,6 +24,8 @@ public abstract class GameTest : IDisposable
         Constants.CurrentLevel = 0;
         Constants.isReal = false;
         MenuManager.DLC = false;
+        Screen.fullScreen = false;
+        Lean.Localization.LeanLocalization.CurrentLanguage = null;
         GameManager.LevelName = "level-13";
         GameManager.GameMode = Mode.Normal;
         Launch();
@@ -47,7 +49,7 @@ public abstract class GameTest : IDisposable
     protected string Log => log.ToString();
 
     /// <summary>The line that show prints for an active object, or null.</summary>
-    protected string Shown(string path) =>
+    protected static string Shown(string path) =>
         Player.Show().Split('\n').FirstOrDefault(l => l.StartsWith(path + " "));
 
     protected static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
@@ -56,6 +58,6 @@ public abstract class GameTest : IDisposable
     {
         Console.SetOut(console);
         Directory.Delete(DataPath, true);
-        Assert.DoesNotContain("Exception", Log);
+        Assert.False(Log.Contains("Exception"), Log);
     }
 }
