@@ -6,7 +6,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-public enum LeanTweenType { notUsed, linear, easeShake }
+public enum LeanTweenType { linear, easeShake }
 
 public class LTDescr
 {

@@ -123,7 +123,7 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
         public Vector3 localEulerAngles { get; set; }
 
-        public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform parent => parentTransform;
 
         public void SetParent(Transform newParent)
         {
@@ -176,7 +176,6 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp(t, 0, 1);
     }
 
@@ -225,7 +224,7 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
     }
 
-    public enum KeyCode { None, Slash, T, V }
+    public enum KeyCode { Slash, T, V }
 
     public struct Touch
     {
@@ -251,7 +250,7 @@ namespace UnityEngine
     public enum EventType { MouseDown, KeyDown, KeyUp, Used }
 
     [Flags]
-    public enum EventModifiers { None = 0, Shift = 1, Control = 2 }
+    public enum EventModifiers { None = 0, Control = 2 }
 
     public class Event
     {
@@ -271,7 +270,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 540;
 
         /// <summary>The active camera tagged MainCamera.</summary>
@@ -416,7 +414,6 @@ namespace UnityEngine
         public void SetTrigger(string name) => parameters[name] = true;
         public void ResetTrigger(string name) => parameters[name] = false;
         public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out bool value) && value;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { state = state };
 
         /// <summary>The state and the triggers and bools that are set.</summary>

@@ -37,11 +37,9 @@ public class GuessTests : GameTest
         Assert.Single(Player.Show().Split('\n'), l => l.StartsWith("Herhand/"));
         Assert.NotNull(Shown("GuessResult/WIN"));
         Assert.Contains("Playing sound roundWin", Log);
-        Animator camera = Camera.main.GetComponent<Animator>();
-        Assert.True(camera.GetBool("Shake"));
+        Assert.EndsWith("state=Idle Shake", Shown("Main Camera"));
         Run("wait 0.6");
-        Assert.False(camera.GetBool("Shake"));
-        Assert.True(camera.GetBool("Idle"));
+        Assert.EndsWith("state=Idle Idle", Shown("Main Camera"));
 
         Run("wait 2.4");
         Assert.Null(Shown("GuessResult/WIN"));
