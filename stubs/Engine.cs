@@ -89,11 +89,7 @@ namespace UnityEngine
                     b.onEnabled = true;
                     Send(b, "OnEnable");
                 }
-                else if (!on && b.onEnabled)
-                {
-                    b.onEnabled = false;
-                    Send(b, "OnDisable");
-                }
+                else if (!on) TurnOff(b);
             }
             foreach (Transform child in go.transform.children.ToList()) Refresh(child.gameObject);
         }
@@ -205,11 +201,7 @@ namespace UnityEngine
             }
             else if (o is Component c)
             {
-                if (c is MonoBehaviour b && b.onEnabled)
-                {
-                    b.onEnabled = false;
-                    Send(b, "OnDisable");
-                }
+                if (c is MonoBehaviour b) TurnOff(b);
                 c.gameObject.components.Remove(c);
                 c.destroyed = true;
             }
@@ -218,13 +210,15 @@ namespace UnityEngine
         /// <summary>OnDisable for every enabled behaviour below an object that is about to go.</summary>
         static void Disable(GameObject go)
         {
-            foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().ToList())
-                if (b.onEnabled)
-                {
-                    b.onEnabled = false;
-                    Send(b, "OnDisable");
-                }
+            foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().ToList()) TurnOff(b);
             foreach (Transform child in go.transform.children.ToList()) Disable(child.gameObject);
+        }
+
+        static void TurnOff(MonoBehaviour b)
+        {
+            if (!b.onEnabled) return;
+            b.onEnabled = false;
+            Send(b, "OnDisable");
         }
 
         static void LoadPendingScene()

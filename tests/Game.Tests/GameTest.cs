@@ -52,6 +52,18 @@ public abstract class GameTest : IDisposable
     protected static string Shown(string path) =>
         Player.Show().Split('\n').FirstOrDefault(l => l.StartsWith(path + " "));
 
+    /// <summary>The achievements line of show, with a space at each end of every number.</summary>
+    protected static string Achievements => Player.Show().Split('\n').First(l => l.StartsWith("achievements:")) + " ";
+
+    /// <summary>The numbers of the achievements that SaveSystem's file holds as reached.</summary>
+    protected int[] SavedAchievements()
+    {
+        string[] saved = File.ReadAllLines(Path.Combine(DataPath, "achievements.txt"));
+        return Enumerable.Range(0, saved.Length).Where(i => saved[i] == "True").ToArray();
+    }
+
+    protected static int PiecesShown => Player.Show().Split('\n').Count(l => l.StartsWith("Puzzle/piece-"));
+
     protected static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
 
     public void Dispose()

@@ -26,8 +26,6 @@ public class GuessTests : GameTest
 
     static string Figure => Shown("GuessImg/figure");
 
-    static string Achievements => Player.Show().Split('\n').First(l => l.StartsWith("achievements:")) + " ";
-
     [Fact]
     public void ARoundShowsBothHandsAndTheResultThenTheNextRoundOpens()
     {
@@ -102,7 +100,7 @@ public class GuessTests : GameTest
         Play("WIN");
         Run("wait 3.1", "click NextButton");
         Assert.Equal("level-2", GameManager.LevelName);
-        Assert.Equal(16, Player.Show().Split('\n').Count(l => l.StartsWith("Puzzle/piece-")));
+        Assert.Equal(16, PiecesShown);
         Assert.Contains("Steam achievement 8", Log);
     }
 
@@ -119,7 +117,6 @@ public class GuessTests : GameTest
         Assert.Contains(" 5 ", Achievements);
         Run("wait 3.1");
         Assert.EndsWith(" 2 3 4 5 6 7 ", Achievements);
-        string[] saved = File.ReadAllLines(Path.Combine(DataPath, "achievements.txt"));
-        Assert.Equal(new[] { 2, 3, 4, 5, 6, 7 }, Enumerable.Range(0, saved.Length).Where(i => saved[i] == "True"));
+        Assert.Equal(new[] { 2, 3, 4, 5, 6, 7 }, SavedAchievements());
     }
 }

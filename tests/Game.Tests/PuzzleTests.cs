@@ -132,7 +132,7 @@ public class PuzzleTests : GameTest
 
         Run("key T", "wait 1");
         Assert.NotNull(Shown("GuessPanel"));
-        Assert.Contains(" 3", Player.Show().Split('\n').First(l => l.StartsWith("achievements:")) + " ");
+        Assert.Contains(" 3", Achievements);
     }
 
     [Fact]
@@ -157,7 +157,7 @@ public class PuzzleTests : GameTest
         Assert.NotNull(Shown("GuessPanel"));
         Assert.False(ProgressPart("TimeResult").activeSelf);
         Assert.Equal(0, PlayerPrefs.GetFloat("HardTime"));
-        string achievements = Player.Show().Split('\n').First(l => l.StartsWith("achievements:")) + " ";
+        string achievements = Achievements;
         Assert.Contains(" 94 ", achievements);
         Assert.DoesNotContain(" 98 ", achievements);
     }
@@ -204,8 +204,7 @@ public class PuzzleTests : GameTest
         Assert.EndsWith("achievements: 2\n", Player.Show());
         Run("key T", "wait 0.1");
         Assert.EndsWith("achievements: 2 3\n", Player.Show());
-        string[] saved = File.ReadAllLines(Path.Combine(DataPath, "achievements.txt"));
-        Assert.Equal(new[] { 2, 3 }, Enumerable.Range(0, saved.Length).Where(i => saved[i] == "True"));
+        Assert.Equal(new[] { 2, 3 }, SavedAchievements());
     }
 
     [Fact]

@@ -9,8 +9,6 @@ using Xunit;
 
 public class ScreenTests : GameTest
 {
-    static string Achievements => Player.Show().Split('\n').First(l => l.StartsWith("achievements:")) + " ";
-
     static string Scene => Player.Show().Split('\n')[0];
 
     [Fact]
@@ -71,14 +69,14 @@ public class ScreenTests : GameTest
         Assert.DoesNotContain("interactable", Shown("gilrImg"));
         Run("click HardBtn");
         Assert.Equal(("level-13", Mode.Hard), (GameManager.LevelName, GameManager.GameMode));
-        Assert.Equal(80, Player.Show().Split('\n').Count(l => l.StartsWith("Puzzle/piece-")));
+        Assert.Equal(80, PiecesShown);
 
         PlayerPrefs.SetFloat("NewYearNormal", 61);
         Run("load Bonus 14");
         Assert.Equal("1:01", Find<TextMeshProUGUI>("NormalTime").text);
         Run("click NormalBtn");
         Assert.Equal(("level-14", Mode.Normal), (GameManager.LevelName, GameManager.GameMode));
-        Assert.Equal(20, Player.Show().Split('\n').Count(l => l.StartsWith("Puzzle/piece-")));
+        Assert.Equal(20, PiecesShown);
     }
 
     [Fact]
@@ -91,8 +89,7 @@ public class ScreenTests : GameTest
         Assert.Contains("sprite=level-13-0 interactable=false", Shown("AlbumManager/Pictures/Pic-13"));
         Assert.Equal("Pic-4 is not interactable\n", Run("click Pic-4"));
         Assert.EndsWith(" 77 78 79 80 ", Achievements);
-        string[] saved = File.ReadAllLines(Path.Combine(DataPath, "achievements.txt"));
-        Assert.Equal(new[] { 77, 78, 79, 80 }, Enumerable.Range(0, saved.Length).Where(i => saved[i] == "True"));
+        Assert.Equal(new[] { 77, 78, 79, 80 }, SavedAchievements());
 
         Run("click Pic-2", "wait 0.3");
         Assert.NotNull(Shown("AlbumManager/ScreenMask/Mask"));
