@@ -77,8 +77,10 @@ public class CGManager : MonoBehaviour
 		GameObject g = transform.Find("cg/page1").gameObject;
 		g.SetActive(true);
 		SpriteRenderer sr = g.GetComponent<SpriteRenderer>();
-		// Raises page 1 one layer so it draws over pages still fading out.
+		// Raises page 1 one layer so it draws over pages still fading out, and drops it back once
+		// their 0.3 second fade is over.
 		sr.sortingOrder += 1;
+		LeanTween.delayedCall(g, 0.3f, () => sr.sortingOrder -= 1);
 	}
 
 	void Update()

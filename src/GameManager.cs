@@ -342,10 +342,13 @@ public class GameManager : MonoBehaviour
     /// <summary>
     /// Every non-empty cell is swapped with a random cell, which may be itself or the gap. Every
     /// piece therefore gets CurrentI and CurrentJ set by Swap before play starts. Some pieces may
-    /// land back on their solved cell.
+    /// land back on their solved cell. Each slide flips both the order's parity and that of the
+    /// gap's distance from its own cell, so in slide mode, where the two differ, no slides could
+    /// solve the order and two pieces are swapped once more.
     /// </summary>
     void Shuffle()
     {
+        int flips = 0;
         for (int i = 0; i < MaxColumns; i++)
         {
             for (int j = 0; j < MaxRows; j++)
@@ -353,8 +356,22 @@ public class GameManager : MonoBehaviour
                 if (Matrix[i, j] == null) continue;
                 int randomi = UnityEngine.Random.Range(0, MaxColumns);
                 int randomj = UnityEngine.Random.Range(0, MaxRows);
+                if (randomi != i || randomj != j)
+                    flips++;
                 Swap(i, j, randomi, randomj);
             }
+        }
+        if (!isMethodA)
+        {
+            int hidden = System.Array.FindIndex(go, g => !g.activeSelf);
+            for (int i = 0; i < MaxColumns; i++)
+                for (int j = 0; j < MaxRows; j++)
+                    if (Matrix[i, j] == null)
+                        flips += System.Math.Abs(i - hidden / MaxRows) + System.Math.Abs(j - hidden % MaxRows);
+            // With a single gap, row 0 or row 1 starts with two pieces.
+            int row = Matrix[0, 0] == null || Matrix[0, 1] == null ? 1 : 0;
+            if (flips % 2 == 1)
+                Swap(row, 0, row, 1);
         }
     }
     /// <summary>
@@ -870,13 +887,13 @@ public class GameManager : MonoBehaviour
 
         GuessImg.SetActive(true);
         GuessImg.LeanScale(new Vector3(0.5f, 0.5f, 1.0f), 0.4f).setEase(LeanTweenType.easeShake);
-        // The puzzle is destroyed and the guess panel shown 0.6 s later, once the 0.4 s scale
-        // tween on GuessImg has played.
+        // The state moves on at once, so this runs only once. The puzzle is destroyed and the
+        // guess panel shown 0.6 s later, once the 0.4 s scale tween on GuessImg has played.
+        gameState = GameState.Guessing;
         GuessImg.LeanDelayedCall(0.6f, () =>
         {
             DestoryPuzzle();
             GuessPanel.SetActive(true);
-            gameState = GameState.Guessing;
         });
     }
 
@@ -1390,7 +1407,7 @@ public class GameManager : MonoBehaviour
                 {
                     // roundTimes counts every hand played, so 2 means both wins came in the first
                     // two rounds.
-                    if (roundTimes == 2 || roundTimes > 9)
+                    if (roundTimes == 2 || roundTimes >= 9)
                     {
                         SteamAchievements.instance.UnlockSteamAchievement(6);
                         SaveSystem.SaveLocalAchievement(6);

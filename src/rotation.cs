@@ -5,7 +5,7 @@ public class rotation : MonoBehaviour {
     public float yRotation;
     public float zRotation;
 
-    void Start() {
+    void OnEnable() {
         // Steps about 60 times a second, so speed is degrees per step.
         InvokeRepeating("rotate", 0, 0.0167f);
     }
@@ -15,6 +15,7 @@ public class rotation : MonoBehaviour {
     }
 
     public void clickOn() {
+        CancelInvoke();
         InvokeRepeating("rotate", 0, 0.0167f);
     }
 

@@ -77,6 +77,9 @@ public class ComponentTests : GameTest
         rotation r = Make<rotation>("wheel", w => w.zRotation = 1, typeof(rotation));
         Run("wait 1");
         Assert.InRange(r.transform.localEulerAngles.z, 58, 62);
+        r.clickOn();
+        Run("wait 0.5");
+        Assert.InRange(r.transform.localEulerAngles.z, 88, 92);
         r.clickOff();
         float stopped = r.transform.localEulerAngles.z;
         Run("wait 0.5");
@@ -88,6 +91,9 @@ public class ComponentTests : GameTest
         stopped = r.transform.localEulerAngles.z;
         Run("wait 0.5");
         Assert.Equal(stopped, r.transform.localEulerAngles.z);
+        r.gameObject.SetActive(true);
+        Run("wait 0.5");
+        Assert.InRange(r.transform.localEulerAngles.z - stopped, 28, 32);
     }
 
     [Fact]

@@ -90,7 +90,9 @@ public class GuessTests : GameTest
         Play("WIN");
         Run("wait 3");
         Play("WIN");
-        Run("wait 3.1", "click ReguessBtn", "wait 1");
+        Run("wait 3.1", "click ReguessBtn", "wait 0.5");
+        Assert.Contains("scale=0.5x0.5", Shown("GuessImg"));
+        Run("wait 0.5");
         Assert.Contains("sprite=level-1-1", Figure);
         Assert.NotNull(Shown("GuessPanel"));
         Assert.Null(Shown("NextButton"));

@@ -136,6 +136,27 @@ public class PuzzleTests : GameTest
     }
 
     [Fact]
+    public void EverySlideShuffleCanBeSolved()
+    {
+        for (int seed = 0; seed < 8; seed++)
+        {
+            UnityEngine.Random.InitState(seed);
+            Run("load Game level-1 slide");
+            // A slide exchanges the gap with a neighbour, flipping the order's parity and moving the
+            // gap one cell, so only an order whose parity matches the gap's distance from home solves.
+            int columns = Game.Matrix.GetLength(1), cells = Game.Matrix.Length;
+            int[] home = Game.Matrix.Cast<Piece>().Select(p => p == null ? -1 : p.OriginalI * columns + p.OriginalJ).ToArray();
+            int gap = Array.IndexOf(home, -1);
+            home[gap] = Enumerable.Range(0, cells).Except(home).Single();
+            int changes = Math.Abs(gap / columns - home[gap] / columns) + Math.Abs(gap % columns - home[gap] % columns);
+            for (int cell = 0; cell < cells; cell++)
+                for (int to = home[cell]; to != cell; to = home[cell], changes++)
+                    (home[cell], home[to]) = (home[to], to);
+            Assert.True(changes % 2 == 0, "seed " + seed);
+        }
+    }
+
+    [Fact]
     public void APieceWithNoGapBesideItStays()
     {
         Run("load Game level-1 slide");
