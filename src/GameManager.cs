@@ -286,10 +286,10 @@ public class GameManager : MonoBehaviour
         if (!isMethodA)
         {
             //随机隐藏一张
-            int temp = UnityEngine.Random.Range(0, MaxColumns * MaxRows);
+            int hidden = UnityEngine.Random.Range(0, MaxColumns * MaxRows);
             // Slide mode keeps exactly one empty cell. The hidden piece's cell is set to null
             // below, and that null is the gap that neighbours move into.
-            go[temp].SetActive(false);
+            go[hidden].SetActive(false);
         }
         for (int i = 0; i < MaxColumns; i++)
         {
@@ -684,17 +684,17 @@ public class GameManager : MonoBehaviour
             return;
         GameObject timerRecord = Progress.transform.Find("TimeResult").gameObject;
         timerRecord.SetActive(true);
-        TextMeshProUGUI newRecorTextTime = timerRecord.GetComponent<TextMeshProUGUI>();
-        newRecorTextTime.text = NumberToTime((int)timeSpend);
+        TextMeshProUGUI newRecordTextTime = timerRecord.GetComponent<TextMeshProUGUI>();
+        newRecordTextTime.text = NumberToTime((int)timeSpend);
         string saveKind = string.Empty;
         if(level==13)
             saveKind = GameMode.ToString() + "Time";
         else if (level == 14)
             saveKind = "NewYear" + GameMode.ToString();
-        float temp = PlayerPrefs.GetFloat(saveKind, 0);
+        float bestTime = PlayerPrefs.GetFloat(saveKind, 0);
         // A stored 0 means no record yet. Only bonus levels write a best time: level 13 keys it by
         // mode, and level 14 prefixes the mode with "NewYear".
-        if (temp == 0 || timeSpend < temp)
+        if (bestTime == 0 || timeSpend < bestTime)
         {
             Progress.transform.Find("TimeResult/New").gameObject.SetActive(true);
             if(level >= 13)
@@ -710,7 +710,7 @@ public class GameManager : MonoBehaviour
     {
         Image ImageProgress = Progress.transform.Find("bar").GetComponent<Image>();
         // Fraction of Matrix cells that are placed. For example, 9 of 16 gives 0.5625.
-        float subAmount = ((float)rightNumber / (float)Matrix.Length);
+        float subAmount = (float)rightNumber / Matrix.Length;
 
         LeanTween.value(ImageProgress.gameObject, ImageProgress.fillAmount, subAmount, 0.2f).setOnUpdate((float val) => {
             ImageProgress.fillAmount = val;
@@ -737,7 +737,7 @@ public class GameManager : MonoBehaviour
         int max = 0;
         for (int i = 0; i < progressStep; i++)
         {
-            if ((float)(i + 1) / (float)progressStep > subAmount)
+            if ((float)(i + 1) / progressStep > subAmount)
             {
                 break;
             }
@@ -787,7 +787,7 @@ public class GameManager : MonoBehaviour
         else
             return false;
     }
-    void DestoryPuzzle()
+    void DestroyPuzzle()
     {
         for (int i = 0; i < MaxColumns; i++)
         {
@@ -864,8 +864,7 @@ public class GameManager : MonoBehaviour
         // Row 0 is at the top: y counts down from the top edge by i sprite heights, and x counts
         // right by j widths. In the 400 x 300 area above, cell (0,0) sits at (-200, 150) and cell
         // (2,3) at (100, -50).
-        Vector3 v = new Vector3(GameArea.x + j * spriteWidth, GameArea.y + GameArea.height - spriteHeight * i, 0);
-        return v;
+        return new Vector3(GameArea.x + j * spriteWidth, GameArea.y + GameArea.height - spriteHeight * i, 0);
     }
 
     void playRandomVoice(float minTime, float maxTime) {
@@ -892,7 +891,7 @@ public class GameManager : MonoBehaviour
         gameState = GameState.Guessing;
         GuessImg.LeanDelayedCall(0.6f, () =>
         {
-            DestoryPuzzle();
+            DestroyPuzzle();
             GuessPanel.SetActive(true);
         });
     }
@@ -920,10 +919,10 @@ public class GameManager : MonoBehaviour
             myChoice = GuessHand.Paper;
         }
         // The opponent's hand is drawn uniformly from the three GuessHand values 0–2.
-        int heChoice = UnityEngine.Random.Range(0, 3);
+        int herChoice = UnityEngine.Random.Range(0, 3);
         ShowHand(Myhand, myChoice);
-        ShowHand(Herhand, (GuessHand)heChoice);
-        ShowResult(CheckWinner((int)myChoice, heChoice));
+        ShowHand(Herhand, (GuessHand)herChoice);
+        ShowResult(CheckWinner((int)myChoice, herChoice));
     }
 
     private void NewRound()
