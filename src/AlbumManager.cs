@@ -115,7 +115,7 @@ public class AlbumManager : MonoBehaviour
     /// </summary>
     void fadeMode()
     {
-        bool isViewMode = mode == AlbumMode.OneView ? true : false;
+        bool isViewMode = mode == AlbumMode.OneView;
 
         GameObject maskFather = transform.Find("ScreenMask").gameObject;
         maskFather.SetActive(true);
@@ -154,7 +154,7 @@ public class AlbumManager : MonoBehaviour
         }
 
         // special level 1 is unlocked
-        if (Constants.CurrentLevel >= 12) {
+        if (Constants.CurrentLevel >= Constants.LevelNumber) {
             SteamAchievements.instance.UnlockSteamAchievement(90);
             SaveSystem.SaveLocalAchievement(90);
         }

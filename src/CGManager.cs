@@ -251,10 +251,10 @@ public class CGManager : MonoBehaviour
 		if (!L2DAttributes[curPicNo - 1].isL2D) {
 			page3.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("PuzzleImage/level-" + picNo + "-3");
 		}
-		GameObject page11 = cgPic.transform.Find("page1/idle").gameObject;
-		page11.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("PuzzleImage/level-" + picNo + "-idle");
-		GameObject page22 = cgPic.transform.Find("page2/lose").gameObject;
-		page22.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("PuzzleImage/level-" + picNo + "-lose");
+		GameObject page1Idle = cgPic.transform.Find("page1/idle").gameObject;
+		page1Idle.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("PuzzleImage/level-" + picNo + "-idle");
+		GameObject page2Lose = cgPic.transform.Find("page2/lose").gameObject;
+		page2Lose.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("PuzzleImage/level-" + picNo + "-lose");
 
 		mask.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("PuzzleImage/level-" + picNo + "-mask");
 

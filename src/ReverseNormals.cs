@@ -10,7 +10,7 @@ public class ReverseNormals : MonoBehaviour
 {
 	void Start()
 	{
-		MeshFilter filter = GetComponent(typeof(MeshFilter)) as MeshFilter;
+		MeshFilter filter = GetComponent<MeshFilter>();
 		if (filter != null) {
 			// The filter's per-object mesh is edited, not the shared asset.
 			Mesh mesh = filter.mesh;

@@ -13,10 +13,9 @@ public class SelectManager : MonoBehaviour
     void Awake()
     {
         Application.targetFrameRate = 60;
-        int ver = 0;
 
         // GetInt returns 0 when "Vergo" was never saved, so a first launch takes the else branch.
-        ver = PlayerPrefs.GetInt("Vergo");
+        int ver = PlayerPrefs.GetInt("Vergo");
         if (ver != 0)
         {
             SettingsManager.curResolution = PlayerPrefs.GetInt("Resolution");
