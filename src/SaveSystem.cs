@@ -16,12 +16,14 @@ public static class SaveSystem
         File.WriteAllLines(AchievementsPath, achievements.Select(a => a.ToString()));
     }
 
-    /// <summary>A missing file starts every achievement as not reached.</summary>
+    /// <summary>A missing file starts every achievement as not reached. The scripts call this on
+    /// every frame of some states, so an achievement already saved is not written again.</summary>
     public static void SaveLocalAchievement(int id)
     {
         bool[] achievements = File.Exists(AchievementsPath)
             ? File.ReadAllLines(AchievementsPath).Select(bool.Parse).ToArray()
             : new bool[Constants.AchievementNumber];
+        if (achievements[id]) return;
         achievements[id] = true;
         SaveAchievements(achievements);
     }
